@@ -1,0 +1,86 @@
+// A plain stand-in for the Unity engine and its Localization package, with only the members the
+// plugin and its start use; the engine itself is not rebuilt.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class MonoBehaviour
+    {
+    }
+}
+
+namespace UnityEngine.Localization
+{
+    public struct LocaleIdentifier
+    {
+        public LocaleIdentifier(string code)
+        {
+            Code = code;
+        }
+
+        public string Code { get; }
+    }
+}
+
+namespace UnityEngine.Localization.Settings
+{
+    using UnityEngine.Localization.Tables;
+
+    public static class LocalizationSettings
+    {
+        // The game's one string database.
+        public static LocalizedStringDatabase StringDatabase { get; set; } = new LocalizedStringDatabase();
+    }
+
+    public class LocalizedStringDatabase
+    {
+        // Each table the database loads is handed to this postprocessor, when one is set.
+        public ITablePostprocessor TablePostprocessor { get; set; }
+    }
+
+    public interface ITablePostprocessor
+    {
+        void PostprocessTable(LocalizationTable table);
+    }
+}
+
+namespace UnityEngine.Localization.Tables
+{
+    public class SharedTableData
+    {
+        public string TableCollectionName { get; set; }
+    }
+
+    public abstract class LocalizationTable
+    {
+        public LocaleIdentifier LocaleIdentifier { get; set; }
+
+        public SharedTableData SharedData { get; set; }
+
+        public string TableCollectionName => SharedData.TableCollectionName;
+    }
+
+    public class StringTable : LocalizationTable
+    {
+        private readonly Dictionary<string, StringTableEntry> entries = new Dictionary<string, StringTableEntry>();
+
+        public StringTableEntry AddEntry(string key, string value)
+        {
+            StringTableEntry entry = new StringTableEntry { Value = value };
+            entries[key] = entry;
+            return entry;
+        }
+
+        public StringTableEntry GetEntry(string key)
+        {
+            StringTableEntry entry;
+            entries.TryGetValue(key, out entry);
+            return entry;
+        }
+    }
+
+    public class StringTableEntry
+    {
+        public string Value { get; set; }
+    }
+}
