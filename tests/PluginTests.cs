@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.Tables;
@@ -25,7 +24,7 @@ namespace Burmaldyn.Repo.Tests
         {
             StringWriter log = new StringWriter();
             Console.SetOut(log);
-            Send(new BurmaldynPlugin(), "Awake");
+            new BurmaldynPlugin().SendMessage("Awake");
             Assert.Contains("Burmaldyn is ready.", log.ToString());
             Assert.NotSame(previous, database.TablePostprocessor);
 
@@ -42,7 +41,7 @@ namespace Burmaldyn.Repo.Tests
         [Fact]
         public void OtherTablesAreLeftAlone()
         {
-            Send(new BurmaldynPlugin(), "Awake");
+            new BurmaldynPlugin().SendMessage("Awake");
 
             Assert.Equal("Играть", Translate("RU-ru", "Menu", "Play"));
             Assert.Equal("Play (changed)", Translate("en-US", "Menu", "Play"));
@@ -54,15 +53,15 @@ namespace Burmaldyn.Repo.Tests
         public void UnloadRestoresThePreviousPostprocessorUnlessReplaced()
         {
             BurmaldynPlugin plugin = new BurmaldynPlugin();
-            Send(plugin, "Awake");
-            Send(plugin, "OnDestroy");
+            plugin.SendMessage("Awake");
+            plugin.SendMessage("OnDestroy");
             Assert.Same(previous, database.TablePostprocessor);
 
             plugin = new BurmaldynPlugin();
-            Send(plugin, "Awake");
+            plugin.SendMessage("Awake");
             ChangingPostprocessor later = new ChangingPostprocessor();
             database.TablePostprocessor = later;
-            Send(plugin, "OnDestroy");
+            plugin.SendMessage("OnDestroy");
             Assert.Same(later, database.TablePostprocessor);
         }
 
@@ -78,11 +77,6 @@ namespace Burmaldyn.Repo.Tests
             table.AddEntry(key, key);
             database.TablePostprocessor.PostprocessTable(table);
             return table.GetEntry(key).Value;
-        }
-
-        private static void Send(object target, string message)
-        {
-            target.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
         }
 
         private sealed class ChangingPostprocessor : ITablePostprocessor

@@ -1,11 +1,17 @@
 // A plain stand-in for the Unity engine and its Localization package, with only the members the
 // plugin and its start use; the engine itself is not rebuilt.
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
     public class MonoBehaviour
     {
+        // Unity calls a behaviour's messages, such as the private Awake and OnDestroy, by name.
+        public void SendMessage(string methodName)
+        {
+            GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this, null);
+        }
     }
 }
 
@@ -64,11 +70,9 @@ namespace UnityEngine.Localization.Tables
     {
         private readonly Dictionary<string, StringTableEntry> entries = new Dictionary<string, StringTableEntry>();
 
-        public StringTableEntry AddEntry(string key, string value)
+        public void AddEntry(string key, string value)
         {
-            StringTableEntry entry = new StringTableEntry { Value = value };
-            entries[key] = entry;
-            return entry;
+            entries[key] = new StringTableEntry { Value = value };
         }
 
         public StringTableEntry GetEntry(string key)

@@ -4,14 +4,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Burmaldyn.Repo;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.Tables;
 
 BurmaldynPlugin plugin = new BurmaldynPlugin();
-Send(plugin, "Awake");
+plugin.SendMessage("Awake");
 
 StringTable table = new StringTable
 {
@@ -37,10 +36,4 @@ foreach (string key in keys)
     Console.WriteLine(key + "\t" + table.GetEntry(key).Value);
 }
 
-Send(plugin, "OnDestroy");
-
-// Unity calls these private messages by name.
-static void Send(object target, string message)
-{
-    target.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
-}
+plugin.SendMessage("OnDestroy");
